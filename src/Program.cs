@@ -30,9 +30,9 @@ namespace HeicConvert
             int quality = 100;
             if (args.Length > 3)
             {
-                quality = int.Parse(args[3]);
-                // Out-of-range values such as 0 or 150 fall back to 100 rather than failing.
-                if (quality < 1 || quality > 100) quality = 100;
+                // Out-of-range values such as 0 or 150, and values that are not whole numbers, fall
+                // back to 100 rather than failing.
+                if (!int.TryParse(args[3], out quality) || quality < 1 || quality > 100) quality = 100;
             }
             
             // Simple security check

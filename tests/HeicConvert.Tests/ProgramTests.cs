@@ -30,11 +30,13 @@ namespace HeicConvert.Tests
             Assert.Equal((32u, 24u, 50u), (image.Width, image.Height, image.Quality));
         }
 
-        [Fact]
-        public void AQualityOutOfRangeFallsBackTo100()
+        [Theory]
+        [InlineData("0")]
+        [InlineData("5.5")]
+        public void AQualityOutOfRangeOrNotAWholeNumberFallsBackTo100(string quality)
         {
             string outputPath = Path.Combine(dir, "out.jpg");
-            Run(Key, "sample.heic", outputPath, "0");
+            Run(Key, "sample.heic", outputPath, quality);
             using var image = new MagickImage(outputPath);
             Assert.Equal(100u, image.Quality);
         }
